@@ -1,0 +1,628 @@
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Runtime.CompilerServices;
+using GALDALOR.Instruments.Common;
+
+namespace GALDALOR.Instruments.AGauge
+{
+	[ToolboxItem(false)]
+	[DesignTimeVisible(false)]
+	public class AngularScale : BaseCollectionObject, IFlashTrackInfo, ITrack2DBarInfo, IScale
+	{
+		
+		bool _visible = true;
+		float _scale = 1;
+		
+		float _startAngle = 220;
+		float _stopAngle = 140;
+		bool _logScale = false;
+		double _scaleFactor;
+		double _startangle;
+		double _stopangle;
+		double _logMax;
+		double _logMin;
+		double _maxValue;
+		double _minValue;
+
+		GALDALOR.Instruments.Common.AngularTickCollection _ticks = null;
+		GALDALOR.Instruments.Common.AnnularCollection _annulars = null;
+		NeedleCollection _needles = null;
+
+		GALDALOR.Instruments.Common.RotationDirectionEnum _direction;
+		GALDALOR.Instruments.Common.PointFF _position;
+		
+		internal Matrix matrix;
+		internal Matrix invertmatrix;
+		internal Matrix Transform;
+
+		public AngularScale()
+		{
+			_needles = new NeedleCollection(null, this);
+			_ticks = new GALDALOR.Instruments.Common.AngularTickCollection(null, this);
+			_annulars = new GALDALOR.Instruments.Common.AnnularCollection(null, this);
+
+			ResetProperties();
+		}
+		
+		protected override void Initialize(GALDALOR.Instruments.Common.IBaseControl basecontrol, GALDALOR.Instruments.Common.BaseCollection collection)
+		{
+			base.Initialize(basecontrol, collection);
+			
+			((GALDALOR.Instruments.Common.IBaseObject)_needles).SetControl(_control);
+			((GALDALOR.Instruments.Common.IBaseObject)_ticks).SetControl(_control);
+			((GALDALOR.Instruments.Common.IBaseObject)_annulars).SetControl(_control);
+
+			CalcScaleFactors();
+			this.StaticUpdate();
+		}
+		
+		public override void Dispose()
+		{
+			base.Dispose();
+			
+			((GALDALOR.Instruments.Common.BaseObject)_annulars).Dispose();
+			((GALDALOR.Instruments.Common.BaseObject)_needles).Dispose();
+			((GALDALOR.Instruments.Common.BaseObject)_ticks).Dispose();
+		}
+
+		[Description("Fires on completion of an update.")]
+		public event EventHandler Updated;
+		
+		void FireUpdated()
+		{
+			if(Updated != null) Updated(this, EventArgs.Empty);
+		}
+
+		protected override void WriteXML(GALDALOR.Instruments.Common.XMLPersist info)
+		{
+			info.AddValue("Name", _name);
+			info.AddValue("MaxValue", _maxValue, 10.0);
+			info.AddValue("MinValue", _minValue, 0.0);
+			info.AddValue("Visible", _visible, true);
+			info.AddValue("Direction", _direction, GALDALOR.Instruments.Common.RotationDirectionEnum.Clockwise);
+			info.AddValue("StopAngle", _stopAngle, 140F);
+			info.AddValue("StartAngle", _startAngle, 220F);
+			info.AddValue("LogScale", _logScale, false);
+			info.AddValue("Scale", _scale, 1F);
+			info.AddValue("Needles", _needles);
+			info.AddValue("Ticks", _ticks);
+			info.AddValue("Annulars", _annulars);
+			info.AddValue("Position", new System.Drawing.PointF((float)_position.X, (float)_position.Y), new PointF(0.0f, 0.0f));
+		}
+		
+		protected override void ReadXML(GALDALOR.Instruments.Common.XMLPersist info)
+		{
+			string s = "";
+
+			info.GetValue("Name", ref s, "Scale1");
+			base.Name = s;
+			
+			info.GetValue("MaxValue", ref _maxValue, 10.0);
+			info.GetValue("MinValue", ref _minValue, 0.0);
+			
+			info.GetValue("Visible", ref _visible, true);
+			_direction = (GALDALOR.Instruments.Common.RotationDirectionEnum)info.GetValue("Direction", _direction, GALDALOR.Instruments.Common.RotationDirectionEnum.Clockwise);
+			info.GetValue("StopAngle", ref _stopAngle, 140F);
+			info.GetValue("StartAngle", ref _startAngle, 220F);
+			info.GetValue("LogScale", ref _logScale, false);
+			info.GetValue("Scale", ref _scale, 1.0F);
+			
+			info.GetValue("Needles", _needles);
+			info.GetValue("Ticks", _ticks);
+			info.GetValue("Annulars", _annulars);
+			
+			System.Drawing.PointF temp = new System.Drawing.PointF(0.0F, 0.0F);
+			info.GetValue("Position", ref temp, new PointF(0.0f, 0.0f));
+			_position = new GALDALOR.Instruments.Common.PointFF(temp.X, temp.Y);
+			_position.Updated += OnUpdated;
+			
+			this.CalcScaleFactors();
+		}
+
+		internal void CalcScaleFactors()
+		{
+			_startangle = _startAngle;
+			_stopangle = _stopAngle;
+
+			while(_startangle < 0) _startangle += 360.0;
+			while(_startangle > 360) _startangle -= 360.0;
+			while(_stopangle < 0) _stopangle += 360.0;
+			while(_stopangle > 360) _stopangle -= 360.0;
+			if(_stopangle < _startangle) _stopangle += 360.0;
+			if(_direction == GALDALOR.Instruments.Common.RotationDirectionEnum.Counterclockwise)
+			{
+				double temp = _startangle;
+				_startangle = _stopangle;
+				_stopangle = temp;
+			}
+			
+			if(_logScale)
+			{
+				if(_minValue <= 0) _minValue = 1;
+				if(_maxValue <= 0) _maxValue = 1;
+
+				if(_minValue == _maxValue) _maxValue++;
+				
+				_logMax = Math.Log10(_maxValue);
+				_logMin = Math.Log10(_minValue);
+				_scaleFactor = (_stopangle - _startangle) / (_logMax - _logMin);
+			}
+			else
+			{
+				if(_minValue == _maxValue) _maxValue++;
+				_scaleFactor = (_stopangle - _startangle) / (_maxValue - _minValue);
+			}
+
+			foreach(Annular annular in Annulars)
+				((GALDALOR.Instruments.Common.Shape)annular).UpdateShape();
+		}
+		
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+		[Category("Collections")]
+		[Description("The AnnularCollection object associated with the scale.")]
+		public GALDALOR.Instruments.Common.AnnularCollection Annulars
+		{
+			get{return _annulars;}
+		}
+
+		[Description("The direction of increasing values.")]
+		[DefaultValue(GALDALOR.Instruments.Common.RotationDirectionEnum.Clockwise)]
+		public GALDALOR.Instruments.Common.RotationDirectionEnum Direction
+		{
+			get{return _direction;}
+			set
+			{
+				_direction = value;
+				if(_control != null) if(!_control.IsInitializing())
+				{
+					this.CalcScaleFactors();
+					this.StaticUpdate();
+				}
+			}
+		}
+
+		[RefreshProperties(RefreshProperties.All)]
+		[Description("The value indicates that the scale is, or is not, logorithmic.")]
+		[DefaultValue(false)]
+		public bool LogScale
+		{
+			get{return _logScale;}
+			set
+			{
+				_logScale = value;
+				if(_control != null) if(!_control.IsInitializing())
+				{
+					this.CalcScaleFactors();
+					this.StaticUpdate();
+				}
+			}
+		}
+		
+		int _isMaxValueNegative = 0;
+
+		[Description("The maximum value displayed by the scale.")]
+		[DefaultValue(10.0)]
+		[NotifyParentProperty(true)]
+		public double MaxValue
+		{
+			get{return _maxValue;}
+			set
+			{
+				if(_isMaxValueNegative == 1 && value > 0.0) value = -value;
+				_isMaxValueNegative = 2;
+				_maxValue = value;
+				if(_control != null) if(!_control.IsInitializing())
+				{
+					this.CalcScaleFactors();
+					this.StaticUpdate();
+				}
+			}
+		}
+
+		[Description("Design-time property used to overcome .NET inability to properly persist negative real values at design time.")]
+		[Browsable(false)]
+		[DefaultValue(false)]
+		public bool IsMaxValueNegative
+		{
+			get{return _maxValue < 0.0;}
+			set
+			{
+				if(_isMaxValueNegative == 2)
+				{
+					if(value && _maxValue > 0.0) _maxValue = -_maxValue;
+				}
+				else
+				{
+					if(value) _isMaxValueNegative = 1;
+				}
+			}
+		}
+
+		int _isMinValueNegative = 0;
+
+		[Description("The minimum value displayed by the scale.")]
+		[DefaultValue(0.0)]
+		public double MinValue
+		{
+			get{return _minValue;}
+			set
+			{
+				if(_isMinValueNegative == 1 && value > 0.0) value = -value;
+				_isMinValueNegative = 2;
+				_minValue = value;
+				if(_control != null) if(!_control.IsInitializing())
+				{
+					this.CalcScaleFactors();
+					this.StaticUpdate();
+				}
+			}
+		}
+
+		[Browsable(false)]
+		[DefaultValue(false)]
+		[Description("Design-time property used to overcome .NET inability to properly persist negative real values at design time.")]
+		public bool IsMinValueNegative
+		{
+			get{return _minValue < 0.0;}
+			set
+			{
+				if(_isMinValueNegative == 2)
+				{
+					if(value && _minValue > 0.0) _minValue = -_minValue;
+				}
+				else
+				{
+					if(value) _isMinValueNegative = 1;
+				}
+			}
+		}
+
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+		[Category("Collections")]
+		[Description("The NeedleCollection object associated with the scale.")]
+		public NeedleCollection Needles
+		{
+			get{return _needles;}
+		}
+
+		[DefaultValue(typeof(GALDALOR.Instruments.Common.PointFF), "0.0f, 0.0f")]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+		[Editor(typeof(GALDALOR.Instruments.Common.Track2DBarValueEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Description("The offset Position of the scale center")]
+		public GALDALOR.Instruments.Common.PointFF Position
+		{
+			get{return _position;}
+			set
+			{
+				_position.X = value.X;
+				_position.Y = value.Y;
+				this.StaticUpdate();
+			}
+		}
+
+		[Description("The scaling value applied to the scale.")]
+		[Editor(typeof(GALDALOR.Instruments.Common.FlashTrackBarValueEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[DefaultValue(1.0f)]
+		public float Scale
+		{
+			get{return _scale;}
+			set
+			{
+				if(value > 0.0f && _scale != value) 
+				{
+					_scale = value;
+					this.StaticUpdate();
+				}
+			}
+		}
+
+		[Description("The starting angle defining the angular extents displayed by this scale.")]
+		[Editor(typeof(GALDALOR.Instruments.Common.FlashTrackBarValueEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[DefaultValue(220.0f)]
+		public float StartAngle
+		{
+			get 
+			{
+				float tempAngle = _startAngle;
+				while(tempAngle < 0.0) tempAngle += 360.0f;
+				return tempAngle;
+			}
+			set 
+			{
+				_startAngle = value;
+				if(_control != null) if(!_control.IsInitializing())
+				{
+					this.CalcScaleFactors();
+					this.StaticUpdate();
+				}
+			}
+		}
+
+		[Editor(typeof(GALDALOR.Instruments.Common.FlashTrackBarValueEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[DefaultValue(140.0f)]
+		[Description("The ending angle defining the angular extents displayed by this scale.")]
+		public float StopAngle
+		{
+			get 
+			{
+				float tempAngle = _stopAngle;
+				while(tempAngle < 0.0) tempAngle += 360.0f;
+				return tempAngle;
+			}
+			set 
+			{
+				_stopAngle = value;
+				if(_control != null) if(!_control.IsInitializing())
+				{
+					this.CalcScaleFactors();
+					this.StaticUpdate();
+				}
+			}
+		}
+
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+		[Category("Collections")]
+		[Description("The AngularTickCollection object associated with this scale.")]
+		public GALDALOR.Instruments.Common.AngularTickCollection Ticks
+		{
+			get{return _ticks;}
+		}
+
+		[Description("Determines whether this scale is visible.")]
+		[DefaultValue(true)]
+		public bool Visible
+		{
+			get{return _visible;}
+			set
+			{
+				_visible = value;
+				this.StaticUpdate();
+			}
+		}
+		
+		float GALDALOR.Instruments.Common.IScale.GetPosition(double Value)
+		{
+			float pos;
+			if(_logScale)
+			{
+				pos = (float)(_startangle + _scaleFactor * (Math.Log10(Value) - _logMin));
+			}
+			else
+			{
+				pos = (float)(_startangle + _scaleFactor * (Value - _minValue));
+			}
+			return pos;
+		}
+		
+		float GALDALOR.Instruments.Common.IScale.GetAngleFromPoint(System.Drawing.PointF point)
+		{
+			PointF[] pt = new PointF[] { new PointF(point.X, point.Y) };
+			invertmatrix.TransformPoints(pt);
+			double ang = Math.Atan2(pt[0].X, pt[0].Y) * 180.0 / Math.PI;
+			if(ang < 0.0) ang = 360.0 + ang;
+			return (float)ang;
+		}
+
+		double GALDALOR.Instruments.Common.IScale.GetValueFromPoint(System.Drawing.PointF point)
+		{
+			float ang = ((GALDALOR.Instruments.Common.IScale)this).GetAngleFromPoint(point);
+			return ((GALDALOR.Instruments.Common.IScale)this).GetValueFromAngle(ang);
+		}
+
+		double GALDALOR.Instruments.Common.IScale.GetValueFromAngle(float angle)
+		{
+			if(!_logScale)
+			{
+				return ((angle - _startangle) / _scaleFactor + _minValue);
+			}
+			else
+			{
+				return Math.Pow(10.0f, ((angle - _startangle) / _scaleFactor + _logMin));
+			}
+		}
+		
+		internal void ResetProperties() 
+		{
+			_direction = GALDALOR.Instruments.Common.RotationDirectionEnum.Clockwise;
+			
+			_stopAngle = 140;
+			_startAngle = 220;
+
+			_position = new GALDALOR.Instruments.Common.PointFF(0.0f, 0.0f);
+			_position.Updated += OnUpdated;
+			
+			_logScale = false;
+			_visible = true;
+			_maxValue = 10.0;
+			_minValue = 0.0;
+			CalcScaleFactors();
+		}
+		
+		void ITrack2DBarInfo.Configure(string context, GALDALOR.Instruments.Common.Track2DBar bar)
+		{
+			bar.XMax = 1.5;
+			bar.XMin = -1.5;
+			bar.YMax = -1.5;
+			bar.YMin = 1.5;
+		}
+		
+		void IFlashTrackInfo.Configure(string context, GALDALOR.Instruments.Common.FlashTrackBar bar)
+		{
+			bar.Min = 0.0;
+			bar.Max = 10.0;
+			bar.ShowGradient = true;
+			bar.ShowPercentage = false;
+			bar.ShowValue = true;
+			bar.UsesRelativeScale = false;
+
+			if(context == "StartAngle" || context == "StopAngle")
+			{
+				bar.Min = -360.0;
+				bar.Max = 360.0;
+			}
+			else if(context == "Scale")
+			{
+				bar.Min = 0.01;
+				bar.Max = 2.0;
+				bar.UsesRelativeScale = true;
+			}
+		}
+		
+		protected override void OnPaint(Graphics g)
+		{
+			g.TranslateTransform(_position.X, _position.Y, MatrixOrder.Prepend);
+			g.ScaleTransform(_scale, _scale);
+			
+			matrix = g.Transform;
+			invertmatrix = matrix.Clone();
+			invertmatrix.Invert();
+		}
+		
+		protected override bool TreeRemove()
+		{
+			base.TreeRemove();
+			((GALDALOR.Instruments.Common.IBaseObject)_ticks).TreeRemove();
+			((GALDALOR.Instruments.Common.IBaseObject)_annulars).TreeRemove();
+			((GALDALOR.Instruments.Common.IBaseObject)_needles).TreeRemove();
+			((GALDALOR.Instruments.Common.IBaseCollection)_collection).RemoveObject(this);
+			return true;
+		}
+		
+		protected override void ConfigureTree(GALDALOR.Instruments.Common.UIConfigDialog dlg, TreeNode treenode)
+		{
+			_dialog = dlg;
+			_treeNode = treenode;
+
+			_dialog.AddObject(_needles, treenode);
+			_dialog.AddObject(_annulars, treenode);
+			_dialog.AddObject(_ticks, treenode);
+		}
+		
+		void OnUpdated(object sender, EventArgs e)
+		{
+			this.StaticUpdate();
+		}
+	}
+
+	[ToolboxItem(false)]
+	public class NeedleCollection : GALDALOR.Instruments.Common.BaseCollection
+	{
+		internal GALDALOR.Instruments.Common.IScale _scale;
+		
+		internal NeedleCollection(object basecontrol, GALDALOR.Instruments.Common.IScale ParentScale) : base((GALDALOR.Instruments.Common.IBaseControl)basecontrol, ParentScale)
+		{
+			_scale = ParentScale;
+			_name = "Needles";
+			_rootChildName = _name.Substring(0, _name.Length - 1);
+		}
+		
+		[Description("Creates a new Needle instance and adds it to the NeedleCollection.")]
+		public Needle Create()
+		{
+			Needle needle = new Needle();
+			Add(needle);
+			return needle;
+		}
+
+		[Description("Gets an existing Needle object in the NeedleCollection.")]
+		public new Needle this[object Index]
+		{
+			get {return (Needle)((GALDALOR.Instruments.Common.IBaseCollection)this).Find(Index);}
+		}
+
+		[Description("Adds an existing Needle object to the collection.")]
+		public int Add(Needle needle)
+		{
+			((GALDALOR.Instruments.Common.IBaseCollectionObject)needle).Initialize(_control, this);
+			int i = _list.Add(needle);
+			if(_control != null)
+			{
+				if(((Control)_control).Container != null) ((Control)_control).Container.Add(needle);
+				_control.DynamicUpdate();
+				_control.SetDirty(true);
+			}
+			return i;
+		}
+		
+		protected override GALDALOR.Instruments.Common.IBaseObject CreateObject()
+		{
+			return Create();
+		}
+
+		protected override int Add(object o)
+		{
+			return Add((Needle)o);
+		}
+
+		protected override bool CanPaste(Object pasteobject)
+		{
+			if(pasteobject is Needle) return true;
+			return false;
+		}
+
+		protected override void OnPaint(Graphics g)
+		{
+			foreach(GALDALOR.Instruments.Common.IBaseObject o in _list) o.OnPaint(g);
+		}
+
+	}
+
+	[ToolboxItem(false)]
+	public class AngularScaleCollection : GALDALOR.Instruments.Common.BaseCollection
+	{
+		internal AngularScaleCollection(object basecontrol) : base((GALDALOR.Instruments.Common.IBaseControl)basecontrol)
+		{
+			_name = "Scales";
+			_rootChildName = _name.Substring(0, _name.Length - 1);
+		}
+		
+		[Description("Creates a new AngularScale instance and adds it to the AngularScaleCollection.")]
+		public AngularScale Create()
+		{
+			AngularScale scale = new AngularScale();
+			Add(scale);
+			return scale;
+		}
+
+		[Description("Gets an existing AngularScale object in the AngularScaleCollection.")]
+		public new AngularScale this[object Index]
+		{
+			get {return (AngularScale)((GALDALOR.Instruments.Common.IBaseCollection)this).Find(Index);}
+		}
+
+		[Description("Adds an existing AngularScale to the collection.")]
+		public int Add(AngularScale scale)
+		{
+			((GALDALOR.Instruments.Common.IBaseCollectionObject)scale).Initialize(_control, this);
+			int i = _list.Add(scale);
+			if(_control != null)
+			{
+				if(((Control)_control).Container != null) ((Control)_control).Container.Add(scale);
+				_control.StaticUpdate();
+				_control.SetDirty(true);
+			}
+			return i;
+		}
+		
+		protected override GALDALOR.Instruments.Common.IBaseObject CreateObject()
+		{
+			GALDALOR.Instruments.Common.IBaseObject o = Create();
+			return o;
+		}
+
+		protected override int Add(object o)
+		{
+			return Add((AngularScale)o);
+		}
+
+		protected override bool CanPaste(Object pasteobject)
+		{
+			if(pasteobject is AngularScale) return true;
+			return false;
+		}
+
+	}
+}
