@@ -383,7 +383,7 @@ namespace GALDALOR.Instruments.AGauge
 			}
 		}
 		
-		float GALDALOR.Instruments.Common.IScale.GetPosition(double Value)
+		public float GetPosition(double Value)
 		{
 			float pos;
 			if(_logScale)
@@ -397,7 +397,7 @@ namespace GALDALOR.Instruments.AGauge
 			return pos;
 		}
 		
-		float GALDALOR.Instruments.Common.IScale.GetAngleFromPoint(System.Drawing.PointF point)
+		public float GetAngleFromPoint(System.Drawing.PointF point)
 		{
 			PointF[] pt = new PointF[] { new PointF(point.X, point.Y) };
 			invertmatrix.TransformPoints(pt);
@@ -406,13 +406,13 @@ namespace GALDALOR.Instruments.AGauge
 			return (float)ang;
 		}
 
-		double GALDALOR.Instruments.Common.IScale.GetValueFromPoint(System.Drawing.PointF point)
+		public double GetValueFromPoint(System.Drawing.PointF point)
 		{
 			float ang = ((GALDALOR.Instruments.Common.IScale)this).GetAngleFromPoint(point);
 			return ((GALDALOR.Instruments.Common.IScale)this).GetValueFromAngle(ang);
 		}
 
-		double GALDALOR.Instruments.Common.IScale.GetValueFromAngle(float angle)
+		public double GetValueFromAngle(float angle)
 		{
 			if(!_logScale)
 			{
@@ -471,7 +471,7 @@ namespace GALDALOR.Instruments.AGauge
 			}
 		}
 		
-		protected override void OnPaint(Graphics g)
+		protected internal override void OnPaint(Graphics g)
 		{
 			g.TranslateTransform(_position.X, _position.Y, MatrixOrder.Prepend);
 			g.ScaleTransform(_scale, _scale);
@@ -563,7 +563,7 @@ namespace GALDALOR.Instruments.AGauge
 			return false;
 		}
 
-		protected override void OnPaint(Graphics g)
+		protected internal override void OnPaint(Graphics g)
 		{
 			foreach(GALDALOR.Instruments.Common.IBaseObject o in _list) o.OnPaint(g);
 		}

@@ -44,7 +44,7 @@ namespace GALDALOR.Instruments.AGauge
 			ResetProperties();
 		}
 
-		protected override void Initialize(IBaseControl basecontrol, BaseCollection collection )
+		protected override void Initialize(IBaseControl basecontrol, GALDALOR.Instruments.Common.BaseCollection collection )
 		{
 			base.Initialize( basecontrol, collection );
 			_scale = ((NeedleCollection)collection)._scale;
@@ -207,7 +207,7 @@ namespace GALDALOR.Instruments.AGauge
 					value = - value;
 
 				_isValueNegative = 2;
-				_value			= value;
+				_value			= _snap ? Math.Round(value / _snapIncrement) * _snapIncrement : value;
 
 				FireChange(new EventArgs());
 				StaticUpdate();
@@ -470,7 +470,7 @@ namespace GALDALOR.Instruments.AGauge
 
 		#endregion
 
-		protected override void OnPaint(Graphics g)
+		protected internal override void OnPaint(Graphics g)
 		{
 			if ( m_visible )
 			{

@@ -10,7 +10,7 @@ namespace GALDALOR.Instruments.AGauge
 	{
 		private bool _dragging;
 
-		private AGaugeDesigner()
+		public AGaugeDesigner()
 		{
 		}
 
