@@ -58,13 +58,14 @@ namespace GALDALOR.Instruments.Common
 	}
 
 	/// <summary>
-	/// Chooses an ImageWrapper's image from a drop-down of the owner's images.
+	/// Chooses an ImageWrapper's image from a list of the owner's images, in a small window: a property
+	/// without a setter, as BackPicture is, can only be edited modally.
 	/// </summary>
 	public class IconDropDownParent : UITypeEditor
 	{
 		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
 		{
-			return UITypeEditorEditStyle.DropDown;
+			return UITypeEditorEditStyle.Modal;
 		}
 
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
@@ -74,16 +75,21 @@ namespace GALDALOR.Instruments.Common
 			ImageWrapper wrapper = value as ImageWrapper;
 			if(service == null || owner == null || owner.Images == null || wrapper == null)
 				return value;
+			using(Form form = new Form())
 			using(ListBox list = new ListBox())
 			{
+				form.Text = "Images";
+				form.ClientSize = new Size(200, 240);
+				list.Dock = DockStyle.Fill;
 				list.DrawMode = DrawMode.OwnerDrawFixed;
 				list.ItemHeight = 36;
 				list.Items.AddRange(owner.Images.Images.ToArray());
 				list.SelectedIndex = wrapper.Index < list.Items.Count ? wrapper.Index : -1;
 				list.DrawItem += DrawIcon;
-				list.Click += delegate { service.CloseDropDown(); };
-				service.DropDownControl(list);
-				wrapper.Index = list.SelectedIndex;
+				list.Click += delegate { form.DialogResult = DialogResult.OK; };
+				form.Controls.Add(list);
+				if(service.ShowDialog(form) == DialogResult.OK)
+					wrapper.Index = list.SelectedIndex;
 			}
 			return value;
 		}

@@ -35,6 +35,11 @@ namespace GALDALOR.Instruments.Common
 			set { _y = value; FireUpdated(); }
 		}
 
+		public override string ToString()
+		{
+			return _x + "; " + _y;
+		}
+
 		private void FireUpdated()
 		{
 			if(Updated != null)

@@ -39,6 +39,12 @@ namespace GALDALOR.Instruments.Common
 			Controls.Add(buttons);
 		}
 
+		protected override void OnLoad(EventArgs e)
+		{
+			_tree.ExpandAll();
+			base.OnLoad(e);
+		}
+
 		private static void AddButton(FlowLayoutPanel panel, string text, MethodInvoker action)
 		{
 			Button button = new Button();
