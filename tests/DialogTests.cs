@@ -96,7 +96,7 @@ namespace AGauge.Tests
 
 				Click(dialog, "Cut");
 				Assert.Equal(1, first.Needles.Count);
-				Assert.Equal(1, Node(tree, "Scales", "Scale1", "Needles").Nodes.Count);
+				Assert.Single(Node(tree, "Scales", "Scale1", "Needles").Nodes);
 				tree.SelectedNode = Node(tree, "Scales", "Scale1", "Ticks");
 				Click(dialog, "Paste");
 				Assert.Equal(1, first.Ticks.Count);
