@@ -31,6 +31,7 @@ namespace GALDALOR.Instruments.Common
 			_stretch = stretch;
 			_background = new Background(this);
 			_captions = new CaptionCollection(this);
+			_refreshTimer.Interval = 1000 / _refreshRate;
 			_refreshTimer.Tick += OnRefreshTimer;
 			SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer
 				| ControlStyles.ResizeRedraw | ControlStyles.Selectable, true);
