@@ -170,6 +170,8 @@ namespace AGauge.Tests
 			AngularScale scale = gauge.Scales.Create();
 			Needle needle = scale.Needles.Create();
 			needle.KeyboardInput = true;
+			// A later scale with no needles must not lend its limits to this needle.
+			gauge.Scales.Create().MaxValue = 50;
 			Paint(gauge);
 			int turns = 0;
 			gauge.Turn += delegate { turns++; };

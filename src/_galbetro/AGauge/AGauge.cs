@@ -550,9 +550,8 @@ namespace GALDALOR.Instruments.AGauge
 			foreach(AngularScale scale in this._scales)
 			{
 				point_angle = scale.GetAngleFromPoint(new PointF(_X, _Y));
-				this._angularScale = scale;
 
-				foreach(Needle needle in this._angularScale.Needles)
+				foreach(Needle needle in scale.Needles)
 				{
 					position = scale.GetPosition(needle.Value);
 
@@ -564,6 +563,7 @@ namespace GALDALOR.Instruments.AGauge
 					{
 						minDistance = distance;
 						this._selectedNeedle = needle;
+						this._angularScale = scale;
 					}
 				}
 			}
