@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
+using System.Drawing.Design;
 using GALDALOR.Instruments.Common;
 
 namespace GALDALOR.Instruments.AGauge
@@ -27,12 +27,12 @@ namespace GALDALOR.Instruments.AGauge
 		double _maxValue;
 		double _minValue;
 
-		GALDALOR.Instruments.Common.AngularTickCollection _ticks = null;
-		GALDALOR.Instruments.Common.AnnularCollection _annulars = null;
+		AngularTickCollection _ticks = null;
+		AnnularCollection _annulars = null;
 		NeedleCollection _needles = null;
 
-		GALDALOR.Instruments.Common.RotationDirectionEnum _direction;
-		GALDALOR.Instruments.Common.PointFF _position;
+		RotationDirectionEnum _direction;
+		PointFF _position;
 		
 		internal Matrix matrix;
 		internal Matrix invertmatrix;
@@ -41,19 +41,19 @@ namespace GALDALOR.Instruments.AGauge
 		public AngularScale()
 		{
 			_needles = new NeedleCollection(null, this);
-			_ticks = new GALDALOR.Instruments.Common.AngularTickCollection(null, this);
-			_annulars = new GALDALOR.Instruments.Common.AnnularCollection(null, this);
+			_ticks = new AngularTickCollection(null, this);
+			_annulars = new AnnularCollection(null, this);
 
 			ResetProperties();
 		}
 		
-		protected override void Initialize(GALDALOR.Instruments.Common.IBaseControl basecontrol, GALDALOR.Instruments.Common.BaseCollection collection)
+		protected override void Initialize(IBaseControl basecontrol, GALDALOR.Instruments.Common.BaseCollection collection)
 		{
 			base.Initialize(basecontrol, collection);
 			
-			((GALDALOR.Instruments.Common.IBaseObject)_needles).SetControl(_control);
-			((GALDALOR.Instruments.Common.IBaseObject)_ticks).SetControl(_control);
-			((GALDALOR.Instruments.Common.IBaseObject)_annulars).SetControl(_control);
+			((IBaseObject)_needles).SetControl(_control);
+			((IBaseObject)_ticks).SetControl(_control);
+			((IBaseObject)_annulars).SetControl(_control);
 
 			CalcScaleFactors();
 			this.StaticUpdate();
@@ -63,9 +63,9 @@ namespace GALDALOR.Instruments.AGauge
 		{
 			base.Dispose();
 			
-			((GALDALOR.Instruments.Common.BaseObject)_annulars).Dispose();
-			((GALDALOR.Instruments.Common.BaseObject)_needles).Dispose();
-			((GALDALOR.Instruments.Common.BaseObject)_ticks).Dispose();
+			_annulars.Dispose();
+			_needles.Dispose();
+			_ticks.Dispose();
 		}
 
 		[Description("Fires on completion of an update.")]
@@ -76,13 +76,13 @@ namespace GALDALOR.Instruments.AGauge
 			if(Updated != null) Updated(this, EventArgs.Empty);
 		}
 
-		protected override void WriteXML(GALDALOR.Instruments.Common.XMLPersist info)
+		protected override void WriteXML(XMLPersist info)
 		{
 			info.AddValue("Name", _name);
 			info.AddValue("MaxValue", _maxValue, 10.0);
 			info.AddValue("MinValue", _minValue, 0.0);
 			info.AddValue("Visible", _visible, true);
-			info.AddValue("Direction", _direction, GALDALOR.Instruments.Common.RotationDirectionEnum.Clockwise);
+			info.AddValue("Direction", _direction, RotationDirectionEnum.Clockwise);
 			info.AddValue("StopAngle", _stopAngle, 140F);
 			info.AddValue("StartAngle", _startAngle, 220F);
 			info.AddValue("LogScale", _logScale, false);
@@ -90,10 +90,10 @@ namespace GALDALOR.Instruments.AGauge
 			info.AddValue("Needles", _needles);
 			info.AddValue("Ticks", _ticks);
 			info.AddValue("Annulars", _annulars);
-			info.AddValue("Position", new System.Drawing.PointF((float)_position.X, (float)_position.Y), new PointF(0.0f, 0.0f));
+			info.AddValue("Position", new PointF(_position.X, _position.Y), new PointF(0.0f, 0.0f));
 		}
 		
-		protected override void ReadXML(GALDALOR.Instruments.Common.XMLPersist info)
+		protected override void ReadXML(XMLPersist info)
 		{
 			string s = "";
 
@@ -104,7 +104,7 @@ namespace GALDALOR.Instruments.AGauge
 			info.GetValue("MinValue", ref _minValue, 0.0);
 			
 			info.GetValue("Visible", ref _visible, true);
-			_direction = (GALDALOR.Instruments.Common.RotationDirectionEnum)info.GetValue("Direction", _direction, GALDALOR.Instruments.Common.RotationDirectionEnum.Clockwise);
+			_direction = (RotationDirectionEnum)info.GetValue("Direction", _direction, RotationDirectionEnum.Clockwise);
 			info.GetValue("StopAngle", ref _stopAngle, 140F);
 			info.GetValue("StartAngle", ref _startAngle, 220F);
 			info.GetValue("LogScale", ref _logScale, false);
@@ -114,9 +114,9 @@ namespace GALDALOR.Instruments.AGauge
 			info.GetValue("Ticks", _ticks);
 			info.GetValue("Annulars", _annulars);
 			
-			System.Drawing.PointF temp = new System.Drawing.PointF(0.0F, 0.0F);
+			PointF temp = new PointF(0.0F, 0.0F);
 			info.GetValue("Position", ref temp, new PointF(0.0f, 0.0f));
-			_position = new GALDALOR.Instruments.Common.PointFF(temp.X, temp.Y);
+			_position = new PointFF(temp.X, temp.Y);
 			_position.Updated += OnUpdated;
 			
 			this.CalcScaleFactors();
@@ -132,7 +132,7 @@ namespace GALDALOR.Instruments.AGauge
 			while(_stopangle < 0) _stopangle += 360.0;
 			while(_stopangle > 360) _stopangle -= 360.0;
 			if(_stopangle < _startangle) _stopangle += 360.0;
-			if(_direction == GALDALOR.Instruments.Common.RotationDirectionEnum.Counterclockwise)
+			if(_direction == RotationDirectionEnum.Counterclockwise)
 			{
 				double temp = _startangle;
 				_startangle = _stopangle;
@@ -157,20 +157,20 @@ namespace GALDALOR.Instruments.AGauge
 			}
 
 			foreach(Annular annular in Annulars)
-				((GALDALOR.Instruments.Common.Shape)annular).UpdateShape();
+				annular.UpdateShape();
 		}
 		
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		[Category("Collections")]
 		[Description("The AnnularCollection object associated with the scale.")]
-		public GALDALOR.Instruments.Common.AnnularCollection Annulars
+		public AnnularCollection Annulars
 		{
 			get{return _annulars;}
 		}
 
 		[Description("The direction of increasing values.")]
-		[DefaultValue(GALDALOR.Instruments.Common.RotationDirectionEnum.Clockwise)]
-		public GALDALOR.Instruments.Common.RotationDirectionEnum Direction
+		[DefaultValue(RotationDirectionEnum.Clockwise)]
+		public RotationDirectionEnum Direction
 		{
 			get{return _direction;}
 			set
@@ -288,11 +288,11 @@ namespace GALDALOR.Instruments.AGauge
 			get{return _needles;}
 		}
 
-		[DefaultValue(typeof(GALDALOR.Instruments.Common.PointFF), "0.0f, 0.0f")]
+		[DefaultValue(typeof(PointFF), "0.0f, 0.0f")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
-		[Editor(typeof(GALDALOR.Instruments.Common.Track2DBarValueEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(Track2DBarValueEditor), typeof(UITypeEditor))]
 		[Description("The offset Position of the scale center")]
-		public GALDALOR.Instruments.Common.PointFF Position
+		public PointFF Position
 		{
 			get{return _position;}
 			set
@@ -304,7 +304,7 @@ namespace GALDALOR.Instruments.AGauge
 		}
 
 		[Description("The scaling value applied to the scale.")]
-		[Editor(typeof(GALDALOR.Instruments.Common.FlashTrackBarValueEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(FlashTrackBarValueEditor), typeof(UITypeEditor))]
 		[DefaultValue(1.0f)]
 		public float Scale
 		{
@@ -320,7 +320,7 @@ namespace GALDALOR.Instruments.AGauge
 		}
 
 		[Description("The starting angle defining the angular extents displayed by this scale.")]
-		[Editor(typeof(GALDALOR.Instruments.Common.FlashTrackBarValueEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(FlashTrackBarValueEditor), typeof(UITypeEditor))]
 		[DefaultValue(220.0f)]
 		public float StartAngle
 		{
@@ -341,7 +341,7 @@ namespace GALDALOR.Instruments.AGauge
 			}
 		}
 
-		[Editor(typeof(GALDALOR.Instruments.Common.FlashTrackBarValueEditor), typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(FlashTrackBarValueEditor), typeof(UITypeEditor))]
 		[DefaultValue(140.0f)]
 		[Description("The ending angle defining the angular extents displayed by this scale.")]
 		public float StopAngle
@@ -366,7 +366,7 @@ namespace GALDALOR.Instruments.AGauge
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
 		[Category("Collections")]
 		[Description("The AngularTickCollection object associated with this scale.")]
-		public GALDALOR.Instruments.Common.AngularTickCollection Ticks
+		public AngularTickCollection Ticks
 		{
 			get{return _ticks;}
 		}
@@ -397,7 +397,7 @@ namespace GALDALOR.Instruments.AGauge
 			return pos;
 		}
 		
-		public float GetAngleFromPoint(System.Drawing.PointF point)
+		public float GetAngleFromPoint(PointF point)
 		{
 			PointF[] pt = new PointF[] { new PointF(point.X, point.Y) };
 			invertmatrix.TransformPoints(pt);
@@ -406,10 +406,10 @@ namespace GALDALOR.Instruments.AGauge
 			return (float)ang;
 		}
 
-		public double GetValueFromPoint(System.Drawing.PointF point)
+		public double GetValueFromPoint(PointF point)
 		{
-			float ang = ((GALDALOR.Instruments.Common.IScale)this).GetAngleFromPoint(point);
-			return ((GALDALOR.Instruments.Common.IScale)this).GetValueFromAngle(ang);
+			float ang = GetAngleFromPoint(point);
+			return GetValueFromAngle(ang);
 		}
 
 		public double GetValueFromAngle(float angle)
@@ -426,12 +426,12 @@ namespace GALDALOR.Instruments.AGauge
 		
 		internal void ResetProperties() 
 		{
-			_direction = GALDALOR.Instruments.Common.RotationDirectionEnum.Clockwise;
+			_direction = RotationDirectionEnum.Clockwise;
 			
 			_stopAngle = 140;
 			_startAngle = 220;
 
-			_position = new GALDALOR.Instruments.Common.PointFF(0.0f, 0.0f);
+			_position = new PointFF(0.0f, 0.0f);
 			_position.Updated += OnUpdated;
 			
 			_logScale = false;
@@ -441,7 +441,7 @@ namespace GALDALOR.Instruments.AGauge
 			CalcScaleFactors();
 		}
 		
-		void ITrack2DBarInfo.Configure(string context, GALDALOR.Instruments.Common.Track2DBar bar)
+		void ITrack2DBarInfo.Configure(string context, Track2DBar bar)
 		{
 			bar.XMax = 1.5;
 			bar.XMin = -1.5;
@@ -449,7 +449,7 @@ namespace GALDALOR.Instruments.AGauge
 			bar.YMin = 1.5;
 		}
 		
-		void IFlashTrackInfo.Configure(string context, GALDALOR.Instruments.Common.FlashTrackBar bar)
+		void IFlashTrackInfo.Configure(string context, FlashTrackBar bar)
 		{
 			bar.Min = 0.0;
 			bar.Max = 10.0;
@@ -484,14 +484,14 @@ namespace GALDALOR.Instruments.AGauge
 		protected override bool TreeRemove()
 		{
 			base.TreeRemove();
-			((GALDALOR.Instruments.Common.IBaseObject)_ticks).TreeRemove();
-			((GALDALOR.Instruments.Common.IBaseObject)_annulars).TreeRemove();
-			((GALDALOR.Instruments.Common.IBaseObject)_needles).TreeRemove();
-			((GALDALOR.Instruments.Common.IBaseCollection)_collection).RemoveObject(this);
+			((IBaseObject)_ticks).TreeRemove();
+			((IBaseObject)_annulars).TreeRemove();
+			((IBaseObject)_needles).TreeRemove();
+			((IBaseCollection)_collection).RemoveObject(this);
 			return true;
 		}
 		
-		protected override void ConfigureTree(GALDALOR.Instruments.Common.UIConfigDialog dlg, TreeNode treenode)
+		protected override void ConfigureTree(UIConfigDialog dlg, TreeNode treenode)
 		{
 			_dialog = dlg;
 			_treeNode = treenode;
@@ -510,9 +510,9 @@ namespace GALDALOR.Instruments.AGauge
 	[ToolboxItem(false)]
 	public class NeedleCollection : GALDALOR.Instruments.Common.BaseCollection
 	{
-		internal GALDALOR.Instruments.Common.IScale _scale;
+		internal IScale _scale;
 		
-		internal NeedleCollection(object basecontrol, GALDALOR.Instruments.Common.IScale ParentScale) : base((GALDALOR.Instruments.Common.IBaseControl)basecontrol, ParentScale)
+		internal NeedleCollection(object basecontrol, IScale ParentScale) : base((IBaseControl)basecontrol, ParentScale)
 		{
 			_scale = ParentScale;
 			_name = "Needles";
@@ -530,13 +530,13 @@ namespace GALDALOR.Instruments.AGauge
 		[Description("Gets an existing Needle object in the NeedleCollection.")]
 		public new Needle this[object Index]
 		{
-			get {return (Needle)((GALDALOR.Instruments.Common.IBaseCollection)this).Find(Index);}
+			get {return (Needle)((IBaseCollection)this).Find(Index);}
 		}
 
 		[Description("Adds an existing Needle object to the collection.")]
 		public int Add(Needle needle)
 		{
-			((GALDALOR.Instruments.Common.IBaseCollectionObject)needle).Initialize(_control, this);
+			((IBaseCollectionObject)needle).Initialize(_control, this);
 			int i = _list.Add(needle);
 			if(_control != null)
 			{
@@ -547,7 +547,7 @@ namespace GALDALOR.Instruments.AGauge
 			return i;
 		}
 		
-		protected override GALDALOR.Instruments.Common.IBaseObject CreateObject()
+		protected override IBaseObject CreateObject()
 		{
 			return Create();
 		}
@@ -565,7 +565,7 @@ namespace GALDALOR.Instruments.AGauge
 
 		protected internal override void OnPaint(Graphics g)
 		{
-			foreach(GALDALOR.Instruments.Common.IBaseObject o in _list) o.OnPaint(g);
+			foreach(IBaseObject o in _list) o.OnPaint(g);
 		}
 
 	}
@@ -573,7 +573,7 @@ namespace GALDALOR.Instruments.AGauge
 	[ToolboxItem(false)]
 	public class AngularScaleCollection : GALDALOR.Instruments.Common.BaseCollection
 	{
-		internal AngularScaleCollection(object basecontrol) : base((GALDALOR.Instruments.Common.IBaseControl)basecontrol)
+		internal AngularScaleCollection(object basecontrol) : base((IBaseControl)basecontrol)
 		{
 			_name = "Scales";
 			_rootChildName = _name.Substring(0, _name.Length - 1);
@@ -590,13 +590,13 @@ namespace GALDALOR.Instruments.AGauge
 		[Description("Gets an existing AngularScale object in the AngularScaleCollection.")]
 		public new AngularScale this[object Index]
 		{
-			get {return (AngularScale)((GALDALOR.Instruments.Common.IBaseCollection)this).Find(Index);}
+			get {return (AngularScale)((IBaseCollection)this).Find(Index);}
 		}
 
 		[Description("Adds an existing AngularScale to the collection.")]
 		public int Add(AngularScale scale)
 		{
-			((GALDALOR.Instruments.Common.IBaseCollectionObject)scale).Initialize(_control, this);
+			((IBaseCollectionObject)scale).Initialize(_control, this);
 			int i = _list.Add(scale);
 			if(_control != null)
 			{
@@ -607,10 +607,9 @@ namespace GALDALOR.Instruments.AGauge
 			return i;
 		}
 		
-		protected override GALDALOR.Instruments.Common.IBaseObject CreateObject()
+		protected override IBaseObject CreateObject()
 		{
-			GALDALOR.Instruments.Common.IBaseObject o = Create();
-			return o;
+			return Create();
 		}
 
 		protected override int Add(object o)
