@@ -20,8 +20,8 @@ namespace GALDALOR.Instruments.AGauge
 		float _stopAngle = 140;
 		bool _logScale = false;
 		double _scaleFactor;
-		double _startangle;
-		double _stopangle;
+		double _minValueAngle;
+		double _maxValueAngle;
 		double _logMax;
 		double _logMin;
 		double _maxValue;
@@ -124,19 +124,19 @@ namespace GALDALOR.Instruments.AGauge
 
 		internal void CalcScaleFactors()
 		{
-			_startangle = _startAngle;
-			_stopangle = _stopAngle;
+			_minValueAngle = _startAngle;
+			_maxValueAngle = _stopAngle;
 
-			while(_startangle < 0) _startangle += 360.0;
-			while(_startangle > 360) _startangle -= 360.0;
-			while(_stopangle < 0) _stopangle += 360.0;
-			while(_stopangle > 360) _stopangle -= 360.0;
-			if(_stopangle < _startangle) _stopangle += 360.0;
+			while(_minValueAngle < 0) _minValueAngle += 360.0;
+			while(_minValueAngle > 360) _minValueAngle -= 360.0;
+			while(_maxValueAngle < 0) _maxValueAngle += 360.0;
+			while(_maxValueAngle > 360) _maxValueAngle -= 360.0;
+			if(_maxValueAngle < _minValueAngle) _maxValueAngle += 360.0;
 			if(_direction == RotationDirectionEnum.Counterclockwise)
 			{
-				double temp = _startangle;
-				_startangle = _stopangle;
-				_stopangle = temp;
+				double temp = _minValueAngle;
+				_minValueAngle = _maxValueAngle;
+				_maxValueAngle = temp;
 			}
 			
 			if(_logScale)
@@ -148,12 +148,12 @@ namespace GALDALOR.Instruments.AGauge
 				
 				_logMax = Math.Log10(_maxValue);
 				_logMin = Math.Log10(_minValue);
-				_scaleFactor = (_stopangle - _startangle) / (_logMax - _logMin);
+				_scaleFactor = (_maxValueAngle - _minValueAngle) / (_logMax - _logMin);
 			}
 			else
 			{
 				if(_minValue == _maxValue) _maxValue++;
-				_scaleFactor = (_stopangle - _startangle) / (_maxValue - _minValue);
+				_scaleFactor = (_maxValueAngle - _minValueAngle) / (_maxValue - _minValue);
 			}
 
 			foreach(Annular annular in Annulars)
@@ -388,11 +388,11 @@ namespace GALDALOR.Instruments.AGauge
 			float pos;
 			if(_logScale)
 			{
-				pos = (float)(_startangle + _scaleFactor * (Math.Log10(Value) - _logMin));
+				pos = (float)(_minValueAngle + _scaleFactor * (Math.Log10(Value) - _logMin));
 			}
 			else
 			{
-				pos = (float)(_startangle + _scaleFactor * (Value - _minValue));
+				pos = (float)(_minValueAngle + _scaleFactor * (Value - _minValue));
 			}
 			return pos;
 		}
@@ -416,11 +416,11 @@ namespace GALDALOR.Instruments.AGauge
 		{
 			if(!_logScale)
 			{
-				return ((angle - _startangle) / _scaleFactor + _minValue);
+				return ((angle - _minValueAngle) / _scaleFactor + _minValue);
 			}
 			else
 			{
-				return Math.Pow(10.0f, ((angle - _startangle) / _scaleFactor + _logMin));
+				return Math.Pow(10.0f, ((angle - _minValueAngle) / _scaleFactor + _logMin));
 			}
 		}
 		
