@@ -1,12 +1,10 @@
 using System;
 using System.Drawing;
 using System.CodeDom;
-using System.Reflection;
 using System.Windows.Forms;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
-using System.Runtime.CompilerServices;
 using GALDALOR.Instruments.Common;
 using System.Drawing.Design;
 
