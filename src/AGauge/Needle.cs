@@ -1,9 +1,7 @@
 using System;
 using System.Drawing;
 using System.CodeDom;
-using System.Windows.Forms;
 using System.ComponentModel;
-using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 using GALDALOR.Instruments.Common;
 using System.Drawing.Design;
@@ -42,7 +40,7 @@ namespace GALDALOR.Instruments.AGauge
 			ResetProperties();
 		}
 
-		protected override void Initialize(IBaseControl basecontrol, GALDALOR.Instruments.Common.BaseCollection collection )
+		protected override void Initialize(IBaseControl basecontrol, BaseCollection collection )
 		{
 			base.Initialize( basecontrol, collection );
 			_scale = ((NeedleCollection)collection)._scale;
