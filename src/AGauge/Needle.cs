@@ -17,8 +17,8 @@ namespace GALDALOR.Instruments.AGauge
 	{
 		internal IScale _scale;
 
-		private bool m_visible;
-		private bool m_mouseControl;
+		private bool _visible;
+		private bool _mouseControl;
 
 		private bool _keyboardInput;
 
@@ -55,8 +55,8 @@ namespace GALDALOR.Instruments.AGauge
 			info.AddValue( "SmallStep"		, _smallStep, 0.1 );
 			info.AddValue( "LargeStep"		, _largeStep, 1.0 );
 			info.AddValue( "SnapIncrement"	, _snapIncrement	, 1.0 );
-			info.AddValue( "Visible"		, m_visible		, true );
-			info.AddValue( "MouseControl"	, m_mouseControl	, false );
+			info.AddValue( "Visible"		, _visible		, true );
+			info.AddValue( "MouseControl"	, _mouseControl	, false );
 			info.AddValue( "KeyboardInput"	, _keyboardInput, false );
 			info.AddValue( "Length"			, _length	, 0.65f );
 			info.AddValue( "Width"			, _width	, 0.1f );
@@ -74,8 +74,8 @@ namespace GALDALOR.Instruments.AGauge
 			info.GetValue( "SmallStep"		, ref _smallStep, 0.1 );
 			info.GetValue( "LargeStep"		, ref _largeStep, 1.0 );
 			info.GetValue( "SnapIncrement"	, ref _snapIncrement	, 1.0 );
-			info.GetValue( "Visible"		, ref m_visible		, true );
-			info.GetValue( "MouseControl"	, ref m_mouseControl	,false );
+			info.GetValue( "Visible"		, ref _visible		, true );
+			info.GetValue( "MouseControl"	, ref _mouseControl	,false );
 			info.GetValue( "KeyboardInput"	, ref _keyboardInput	, false );
 			info.GetValue( "Length"			, ref _length	, 0.65f );
 			info.GetValue( "Width"			, ref _width	, 0.1f );
@@ -179,8 +179,8 @@ namespace GALDALOR.Instruments.AGauge
 			_width			= 0.1f;
 			_tail			= 0f;
 			_style			= NeedleStyle.Needle;
-			m_visible		= true;
-			m_mouseControl	= false;
+			_visible		= true;
+			_mouseControl	= false;
 			_keyboardInput	= false;
 		}
 
@@ -403,11 +403,11 @@ namespace GALDALOR.Instruments.AGauge
 		{
 			get
 			{
-				return m_visible;
+				return _visible;
 			}
 			set
 			{
-				m_visible = value;
+				_visible = value;
 				DynamicUpdate();
 			}
 		}
@@ -418,11 +418,11 @@ namespace GALDALOR.Instruments.AGauge
 		{
 			get
 			{
-				return m_mouseControl;
+				return _mouseControl;
 			}
 			set
 			{
-				m_mouseControl = value;
+				_mouseControl = value;
 			}
 		}
 
@@ -468,7 +468,7 @@ namespace GALDALOR.Instruments.AGauge
 
 		protected internal override void OnPaint(Graphics g)
 		{
-			if ( m_visible )
+			if ( _visible )
 			{
 				if ( _scale.LogScale )
 				{
