@@ -271,7 +271,7 @@ namespace GALDALOR.Instruments.AGauge
 			this.Size = new System.Drawing.Size(125, 125);
 		}
 
-		private Needle GetNearestNeedle(int _X, int _Y)
+		private Needle GetNearestNeedle(int x, int y)
 		{
 			double minDistance = 10000;
 			double distance    = 0;
@@ -281,7 +281,7 @@ namespace GALDALOR.Instruments.AGauge
 
 			foreach(AngularScale scale in this._scales)
 			{
-				point_angle = scale.GetAngleFromPoint(new PointF(_X, _Y));
+				point_angle = scale.GetAngleFromPoint(new PointF(x, y));
 
 				foreach(Needle needle in scale.Needles)
 				{
@@ -305,7 +305,7 @@ namespace GALDALOR.Instruments.AGauge
 			return result;
 		}
 
-		private void OnLButtonUp(int _mouseX, int _mouseY)
+		private void OnLButtonUp(int mouseX, int mouseY)
 		{
 			if(!_mouseCapture)
 				return;
@@ -315,7 +315,7 @@ namespace GALDALOR.Instruments.AGauge
 			{
 				AngularScale scale = (AngularScale) _selectedNeedle._scale;
 
-				float point_angle   = scale.GetAngleFromPoint(new PointF(_mouseX, _mouseY));
+				float point_angle   = scale.GetAngleFromPoint(new PointF(mouseX, mouseY));
 				float scale_angle1  = scale.StartAngle;
 				float scale_angle2  = scale.StopAngle;
 
@@ -375,16 +375,16 @@ namespace GALDALOR.Instruments.AGauge
 			}
 		}
 
-		private void OnLButtonDown(int _mouseX, int _mouseY)
+		private void OnLButtonDown(int mouseX, int mouseY)
 		{
-			_selectedNeedle = GetNearestNeedle(_mouseX, _mouseY);
+			_selectedNeedle = GetNearestNeedle(mouseX, mouseY);
 			if(_selectedNeedle != null)
 			{
 				_mouseCapture      = true;
 				AngularScale scale = (AngularScale) _selectedNeedle._scale;
 				this._angularScale = scale;
 
-				float point_angle   = scale.GetAngleFromPoint(new PointF(_mouseX, _mouseY));
+				float point_angle   = scale.GetAngleFromPoint(new PointF(mouseX, mouseY));
 				float scale_angle1 = scale.StartAngle;
 				float scale_angle2 = scale.StopAngle;
 
@@ -432,13 +432,13 @@ namespace GALDALOR.Instruments.AGauge
 			}
 		}
 
-		private void OnMouseMoveLButton(int _mouseX, int _mouseY)
+		private void OnMouseMoveLButton(int mouseX, int mouseY)
 		{
 			if(_mouseCapture && _selectedNeedle != null)
 			{
 				AngularScale scale = (AngularScale) _selectedNeedle._scale;
 
-				float point_angle   = scale.GetAngleFromPoint(new PointF(_mouseX, _mouseY));
+				float point_angle   = scale.GetAngleFromPoint(new PointF(mouseX, mouseY));
 				float scale_angle1 = scale.StartAngle;
 				float scale_angle2 = scale.StopAngle;
 
@@ -538,9 +538,9 @@ namespace GALDALOR.Instruments.AGauge
 		/// <summary>
 		/// Sets the selected angular scale and nearest needle object to this cursor position.
 		/// </summary>
-		/// <param name="_X">Cursor x-coordinate.</param>
-		/// <param name="_Y">Cursor y-coordinate.</param>
-		private void SetSelectedObjects(int _X, int _Y)
+		/// <param name="x">Cursor x-coordinate.</param>
+		/// <param name="y">Cursor y-coordinate.</param>
+		private void SetSelectedObjects(int x, int y)
 		{
 			double minDistance = 10000;
 			double distance    = 0;
@@ -549,7 +549,7 @@ namespace GALDALOR.Instruments.AGauge
 			
 			foreach(AngularScale scale in this._scales)
 			{
-				point_angle = scale.GetAngleFromPoint(new PointF(_X, _Y));
+				point_angle = scale.GetAngleFromPoint(new PointF(x, y));
 
 				foreach(Needle needle in scale.Needles)
 				{
