@@ -345,7 +345,7 @@ namespace GALDALOR.Instruments.AGauge
 				if(scale_angle1 == scale_angle2)
 					scale_angle2 = scale_angle2 + 1;
 
-				if(System.Math.Abs(this.startangle - point_angle) > 200)
+				if(System.Math.Abs(this._startAngle - point_angle) > 200)
 				{
 						if(point_angle > 0)
 							point_angle -= 360;
@@ -427,8 +427,8 @@ namespace GALDALOR.Instruments.AGauge
 
 				this.Invalidate();
 
-				this.startangle = point_angle;
-				this.startvalue = _selectedNeedle.Value;
+				this._startAngle = point_angle;
+				this._startValue = _selectedNeedle.Value;
 			}
 		}
 
@@ -482,7 +482,7 @@ namespace GALDALOR.Instruments.AGauge
 					}
 				}
 				
-				if(System.Math.Abs(this.startangle - point_angle) > 200)
+				if(System.Math.Abs(this._startAngle - point_angle) > 200)
 				{
 						if(point_angle > 0)
 							point_angle -= 360;
@@ -526,8 +526,8 @@ namespace GALDALOR.Instruments.AGauge
 
 				}
 
-				this.startangle     = point_angle;
-				this.startvalue     = _selectedNeedle.Value;
+				this._startAngle     = point_angle;
+				this._startValue     = _selectedNeedle.Value;
 
 				this.Invalidate();
 
@@ -715,8 +715,8 @@ namespace GALDALOR.Instruments.AGauge
 			base.OnMouseMove(e);
 		}
 
-		float startangle;
-		double startvalue;
+		float _startAngle;
+		double _startValue;
 
 		#region ISupportInitialize Members
 
