@@ -25,7 +25,7 @@ namespace GALDALOR.Instruments.AGauge
 			base.OnMouseDragEnd(cancel);
 			this._dragging = false;
 		}
-		public override System.Collections.ICollection AssociatedComponents
+		public override ICollection AssociatedComponents
 		{
 			get
 			{

@@ -1,5 +1,3 @@
-using System.Windows.Forms;
-using System.ComponentModel.Design;
 using System.ComponentModel.Design.Serialization;
 using GALDALOR.Instruments.Common;
 
@@ -7,13 +5,13 @@ namespace GALDALOR.Instruments.AGauge
 {
 	public class AGaugeSerializer : CodeDomSerializer
 	{
-		public override object Deserialize(System.ComponentModel.Design.Serialization.IDesignerSerializationManager manager, object codeDomObject)
+		public override object Deserialize(IDesignerSerializationManager manager, object codeDomObject)
 		{
 			CodeDomSerializer baseClassSerializer = (CodeDomSerializer)manager.GetSerializer(typeof(AGauge).BaseType, typeof(CodeDomSerializer));
 			return baseClassSerializer.Deserialize(manager, codeDomObject);
 		}
 
-		public override object Serialize(System.ComponentModel.Design.Serialization.IDesignerSerializationManager manager, object value)
+		public override object Serialize(IDesignerSerializationManager manager, object value)
 		{
 			CodeDomSerializer baseClassSerializer = (CodeDomSerializer)manager.GetSerializer(typeof(AGauge).BaseType, typeof(CodeDomSerializer));
 			IBaseControl gauge = (IBaseControl)value;
